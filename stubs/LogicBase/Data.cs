@@ -115,7 +115,6 @@ namespace LogicBase.Core.Data.DataTypes
 	using System;
 
 	// A literal value, or the name of the workflow variable that holds it.
-	[Serializable]
 	public class VariableOrValueDataType
 	{
 		public VariableOrValueDataType(Type dataType)

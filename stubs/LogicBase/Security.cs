@@ -2,12 +2,10 @@
 // calls only. It is not the real LogicBase.
 namespace LogicBase.Components.Default.Security
 {
-	using System;
 	using System.Data;
 	using System.Data.Common;
 
 	// A user name and password that a workflow hands to the components that connect on its behalf.
-	[Serializable]
 	public class ProxySecurityToken
 	{
 		public ProxySecurityToken(string userName, string password)
