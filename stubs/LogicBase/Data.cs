@@ -63,7 +63,7 @@ namespace LogicBase.Core.Data
 		[ThreadStatic]
 		private static ThreadDataHolder instance;
 
-		private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		private readonly WorkflowData values = new WorkflowData();
 
 		public static ThreadDataHolder GetInstance()
 		{
@@ -76,23 +76,8 @@ namespace LogicBase.Core.Data
 
 		public object this[string key]
 		{
-			get
-			{
-				object value;
-				this.values.TryGetValue(key, out value);
-				return value;
-			}
-			set
-			{
-				if (value == null)
-				{
-					this.values.Remove(key);
-				}
-				else
-				{
-					this.values[key] = value;
-				}
-			}
+			get { return this.values[key]; }
+			set { this.values[key] = value; }
 		}
 	}
 
