@@ -63,7 +63,7 @@ namespace GetUser.SqlQuery
 		}
 
 		private int _timeOut = 30;
-		[Category("inputs"), DisplayName("TimeOut (in seconds)"), LogicBase.Core.Utilities.PropertySheets.BoolConditionalHide("SpecifyTimeOut", LogicBase.Core.Utilities.PropertySheets.BoolConditionalHideType.HideIfSet)]
+		[Category("inputs"), DisplayName("TimeOut (in seconds)"), LogicBase.Core.Utilities.PropertySheets.BoolConditionalHide("SpecifyTimeOut", LogicBase.Core.Utilities.PropertySheets.BoolConditionalHideType.HideIfNotSet)]
 		public int TimeOut
 		{
 			get { return this._timeOut; }
