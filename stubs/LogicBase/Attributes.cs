@@ -68,18 +68,6 @@ namespace LogicBase.Core.Generators.SQL.DriverInfos
 	}
 }
 
-namespace LogicBase.Core.Utilities
-{
-	public static class DesignMode
-	{
-		// Only the designer is in design mode; this stand-in host never is.
-		public static bool IsInDesignMode
-		{
-			get { return false; }
-		}
-	}
-}
-
 namespace LogicBase.Core.Utilities.PropertySheets
 {
 	using System;

@@ -32,7 +32,6 @@ namespace GetUser.SqlQuery
 	{
 		public GetUser()
 		{
-			bool inDesignMode = LogicBase.Core.Utilities.DesignMode.IsInDesignMode;
 		}
 
 		#region LogicBase designer defined code
