@@ -109,11 +109,11 @@ namespace GetUser.SqlQuery
 
 		private IDbConnection GetConnection(IData data)
 		{
-			string str = (string)this.ConnectionString.GetValue(data);
-			IDbConnection conn = ThreadDataHolder.GetInstance()[Constants.CONNECTION_PREFIX + str] as IDbConnection;
+			string connectionString = (string)this.ConnectionString.GetValue(data);
+			IDbConnection conn = ThreadDataHolder.GetInstance()[Constants.CONNECTION_PREFIX + connectionString] as IDbConnection;
 			if(conn == null || this.TransactionConfiguration == TransactionParticipation.CreateNew)
 			{
-				conn = new SqlConnection(str);
+				conn = new SqlConnection(connectionString);
 				if(this.AuthenticationToken.IsFilledIn())
 				{
 					ProxySecurityToken token = (ProxySecurityToken)this.AuthenticationToken.GetValue(data);
@@ -125,8 +125,8 @@ namespace GetUser.SqlQuery
 		
 		private IDbTransaction GetTransaction(IData data)
 		{
-			string str = (string)this.ConnectionString.GetValue(data);
-			IDbTransaction trans = ThreadDataHolder.GetInstance()[Constants.TRANSACTION_PREFIX + str] as IDbTransaction;
+			string connectionString = (string)this.ConnectionString.GetValue(data);
+			IDbTransaction trans = ThreadDataHolder.GetInstance()[Constants.TRANSACTION_PREFIX + connectionString] as IDbTransaction;
 			return trans;
 		}
 
