@@ -126,8 +126,7 @@ namespace GetUser.SqlQuery
 		private IDbTransaction GetTransaction(IData data)
 		{
 			string connectionString = (string)this.ConnectionString.GetValue(data);
-			IDbTransaction trans = ThreadDataHolder.GetInstance()[Constants.TRANSACTION_PREFIX + connectionString] as IDbTransaction;
-			return trans;
+			return ThreadDataHolder.GetInstance()[Constants.TRANSACTION_PREFIX + connectionString] as IDbTransaction;
 		}
 
 		private VariableOrValueDataType _ConnectionString = new VariableOrValueDataType(typeof(string));
