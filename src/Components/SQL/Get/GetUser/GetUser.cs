@@ -354,10 +354,10 @@ WHERE Name like '%' + @UserName + '%'";
 				{
 					this.LogDebug(data, "ExecuteReader query " + query_cmd.CommandText);
 				}
-				SqlDataReader query_readers = (SqlDataReader)query_cmd.ExecuteReader();
-				if(query_readers.FieldCount != 24 )
+				SqlDataReader query_reader = (SqlDataReader)query_cmd.ExecuteReader();
+				if(query_reader.FieldCount != 24 )
 				{
-					Exception e = new Exception( string.Format("Readed Fields Count ({0}) is different from Expected Fields Count (24)", query_readers.FieldCount) );
+					Exception e = new Exception( string.Format("Readed Fields Count ({0}) is different from Expected Fields Count (24)", query_reader.FieldCount) );
 					if(this.IsErrorEnabled)
 					{
 						this.LogError(data, e);
@@ -369,7 +369,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Guid'"); }
-					query_orderOfColumns.Add("Guid", query_readers.GetOrdinal("Guid"));
+					query_orderOfColumns.Add("Guid", query_reader.GetOrdinal("Guid"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Guid' found at position " + query_orderOfColumns["Guid"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -385,7 +385,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Name'"); }
-					query_orderOfColumns.Add("Name", query_readers.GetOrdinal("Name"));
+					query_orderOfColumns.Add("Name", query_reader.GetOrdinal("Name"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Name' found at position " + query_orderOfColumns["Name"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -401,7 +401,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Domain'"); }
-					query_orderOfColumns.Add("Domain", query_readers.GetOrdinal("Domain"));
+					query_orderOfColumns.Add("Domain", query_reader.GetOrdinal("Domain"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Domain' found at position " + query_orderOfColumns["Domain"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -417,7 +417,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Personal Title'"); }
-					query_orderOfColumns.Add("Personal Title", query_readers.GetOrdinal("Personal Title"));
+					query_orderOfColumns.Add("Personal Title", query_reader.GetOrdinal("Personal Title"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Personal Title' found at position " + query_orderOfColumns["Personal Title"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -433,7 +433,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Given Name'"); }
-					query_orderOfColumns.Add("Given Name", query_readers.GetOrdinal("Given Name"));
+					query_orderOfColumns.Add("Given Name", query_reader.GetOrdinal("Given Name"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Given Name' found at position " + query_orderOfColumns["Given Name"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -449,7 +449,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Initials'"); }
-					query_orderOfColumns.Add("Initials", query_readers.GetOrdinal("Initials"));
+					query_orderOfColumns.Add("Initials", query_reader.GetOrdinal("Initials"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Initials' found at position " + query_orderOfColumns["Initials"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -465,7 +465,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Surname'"); }
-					query_orderOfColumns.Add("Surname", query_readers.GetOrdinal("Surname"));
+					query_orderOfColumns.Add("Surname", query_reader.GetOrdinal("Surname"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Surname' found at position " + query_orderOfColumns["Surname"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -481,7 +481,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Display Name'"); }
-					query_orderOfColumns.Add("Display Name", query_readers.GetOrdinal("Display Name"));
+					query_orderOfColumns.Add("Display Name", query_reader.GetOrdinal("Display Name"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Display Name' found at position " + query_orderOfColumns["Display Name"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -497,7 +497,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Office Location'"); }
-					query_orderOfColumns.Add("Office Location", query_readers.GetOrdinal("Office Location"));
+					query_orderOfColumns.Add("Office Location", query_reader.GetOrdinal("Office Location"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Office Location' found at position " + query_orderOfColumns["Office Location"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -513,7 +513,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Office Telephone'"); }
-					query_orderOfColumns.Add("Office Telephone", query_readers.GetOrdinal("Office Telephone"));
+					query_orderOfColumns.Add("Office Telephone", query_reader.GetOrdinal("Office Telephone"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Office Telephone' found at position " + query_orderOfColumns["Office Telephone"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -529,7 +529,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Email'"); }
-					query_orderOfColumns.Add("Email", query_readers.GetOrdinal("Email"));
+					query_orderOfColumns.Add("Email", query_reader.GetOrdinal("Email"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Email' found at position " + query_orderOfColumns["Email"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -545,7 +545,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Job Title'"); }
-					query_orderOfColumns.Add("Job Title", query_readers.GetOrdinal("Job Title"));
+					query_orderOfColumns.Add("Job Title", query_reader.GetOrdinal("Job Title"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Job Title' found at position " + query_orderOfColumns["Job Title"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -561,7 +561,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Department'"); }
-					query_orderOfColumns.Add("Department", query_readers.GetOrdinal("Department"));
+					query_orderOfColumns.Add("Department", query_reader.GetOrdinal("Department"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Department' found at position " + query_orderOfColumns["Department"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -577,7 +577,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Company'"); }
-					query_orderOfColumns.Add("Company", query_readers.GetOrdinal("Company"));
+					query_orderOfColumns.Add("Company", query_reader.GetOrdinal("Company"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Company' found at position " + query_orderOfColumns["Company"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -593,7 +593,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Home Telephone'"); }
-					query_orderOfColumns.Add("Home Telephone", query_readers.GetOrdinal("Home Telephone"));
+					query_orderOfColumns.Add("Home Telephone", query_reader.GetOrdinal("Home Telephone"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Home Telephone' found at position " + query_orderOfColumns["Home Telephone"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -609,7 +609,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Mobile'"); }
-					query_orderOfColumns.Add("Mobile", query_readers.GetOrdinal("Mobile"));
+					query_orderOfColumns.Add("Mobile", query_reader.GetOrdinal("Mobile"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Mobile' found at position " + query_orderOfColumns["Mobile"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -625,7 +625,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Pager'"); }
-					query_orderOfColumns.Add("Pager", query_readers.GetOrdinal("Pager"));
+					query_orderOfColumns.Add("Pager", query_reader.GetOrdinal("Pager"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Pager' found at position " + query_orderOfColumns["Pager"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -641,7 +641,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Facsimile'"); }
-					query_orderOfColumns.Add("Facsimile", query_readers.GetOrdinal("Facsimile"));
+					query_orderOfColumns.Add("Facsimile", query_reader.GetOrdinal("Facsimile"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Facsimile' found at position " + query_orderOfColumns["Facsimile"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -657,7 +657,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Street Address'"); }
-					query_orderOfColumns.Add("Street Address", query_readers.GetOrdinal("Street Address"));
+					query_orderOfColumns.Add("Street Address", query_reader.GetOrdinal("Street Address"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Street Address' found at position " + query_orderOfColumns["Street Address"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -673,7 +673,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'PO Box'"); }
-					query_orderOfColumns.Add("PO Box", query_readers.GetOrdinal("PO Box"));
+					query_orderOfColumns.Add("PO Box", query_reader.GetOrdinal("PO Box"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'PO Box' found at position " + query_orderOfColumns["PO Box"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -689,7 +689,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'City'"); }
-					query_orderOfColumns.Add("City", query_readers.GetOrdinal("City"));
+					query_orderOfColumns.Add("City", query_reader.GetOrdinal("City"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'City' found at position " + query_orderOfColumns["City"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -705,7 +705,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'State'"); }
-					query_orderOfColumns.Add("State", query_readers.GetOrdinal("State"));
+					query_orderOfColumns.Add("State", query_reader.GetOrdinal("State"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'State' found at position " + query_orderOfColumns["State"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -721,7 +721,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Zip'"); }
-					query_orderOfColumns.Add("Zip", query_readers.GetOrdinal("Zip"));
+					query_orderOfColumns.Add("Zip", query_reader.GetOrdinal("Zip"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Zip' found at position " + query_orderOfColumns["Zip"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -737,7 +737,7 @@ WHERE Name like '%' + @UserName + '%'";
 				try 
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Finding column 'Country'"); }
-					query_orderOfColumns.Add("Country", query_readers.GetOrdinal("Country"));
+					query_orderOfColumns.Add("Country", query_reader.GetOrdinal("Country"));
 					if(this.IsDebugEnabled) { this.LogDebug(data, "Column 'Country' found at position " + query_orderOfColumns["Country"]); }
 				}
 				catch (IndexOutOfRangeException)
@@ -752,7 +752,7 @@ WHERE Name like '%' + @UserName + '%'";
 
 
 				ArrayList query_beanArrayList = new ArrayList();
-				while(query_readers.Read())
+				while(query_reader.Read())
 				{
 					if(this.IsDebugEnabled) { this.LogDebug(data, "reading in data row"); }
 					GetUserResult query_myBean = new GetUserResult();
@@ -761,11 +761,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalGuid = query_orderOfColumns["Guid"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalGuid); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalGuid))
+					if(!query_reader.IsDBNull(query_columnOrdinalGuid))
 					{
 						try
 						{
-							query_myBean.Guid = (System.Guid)Convert.ChangeType( query_readers[query_columnOrdinalGuid], typeof(System.Guid));
+							query_myBean.Guid = (System.Guid)Convert.ChangeType( query_reader[query_columnOrdinalGuid], typeof(System.Guid));
 						}
 						catch ( Exception e )
 						{
@@ -784,11 +784,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalName = query_orderOfColumns["Name"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalName); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalName))
+					if(!query_reader.IsDBNull(query_columnOrdinalName))
 					{
 						try
 						{
-							query_myBean.Name = (string)Convert.ChangeType( query_readers[query_columnOrdinalName], typeof(string));
+							query_myBean.Name = (string)Convert.ChangeType( query_reader[query_columnOrdinalName], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -807,11 +807,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalDomain = query_orderOfColumns["Domain"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalDomain); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalDomain))
+					if(!query_reader.IsDBNull(query_columnOrdinalDomain))
 					{
 						try
 						{
-							query_myBean.Domain = (string)Convert.ChangeType( query_readers[query_columnOrdinalDomain], typeof(string));
+							query_myBean.Domain = (string)Convert.ChangeType( query_reader[query_columnOrdinalDomain], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -830,11 +830,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalPersonalTitle = query_orderOfColumns["Personal Title"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalPersonalTitle); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalPersonalTitle))
+					if(!query_reader.IsDBNull(query_columnOrdinalPersonalTitle))
 					{
 						try
 						{
-							query_myBean.PersonalTitle = (string)Convert.ChangeType( query_readers[query_columnOrdinalPersonalTitle], typeof(string));
+							query_myBean.PersonalTitle = (string)Convert.ChangeType( query_reader[query_columnOrdinalPersonalTitle], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -853,11 +853,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalGivenName = query_orderOfColumns["Given Name"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalGivenName); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalGivenName))
+					if(!query_reader.IsDBNull(query_columnOrdinalGivenName))
 					{
 						try
 						{
-							query_myBean.GivenName = (string)Convert.ChangeType( query_readers[query_columnOrdinalGivenName], typeof(string));
+							query_myBean.GivenName = (string)Convert.ChangeType( query_reader[query_columnOrdinalGivenName], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -876,11 +876,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalInitials = query_orderOfColumns["Initials"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalInitials); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalInitials))
+					if(!query_reader.IsDBNull(query_columnOrdinalInitials))
 					{
 						try
 						{
-							query_myBean.Initials = (string)Convert.ChangeType( query_readers[query_columnOrdinalInitials], typeof(string));
+							query_myBean.Initials = (string)Convert.ChangeType( query_reader[query_columnOrdinalInitials], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -899,11 +899,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalSurname = query_orderOfColumns["Surname"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalSurname); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalSurname))
+					if(!query_reader.IsDBNull(query_columnOrdinalSurname))
 					{
 						try
 						{
-							query_myBean.Surname = (string)Convert.ChangeType( query_readers[query_columnOrdinalSurname], typeof(string));
+							query_myBean.Surname = (string)Convert.ChangeType( query_reader[query_columnOrdinalSurname], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -922,11 +922,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalDisplayName = query_orderOfColumns["Display Name"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalDisplayName); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalDisplayName))
+					if(!query_reader.IsDBNull(query_columnOrdinalDisplayName))
 					{
 						try
 						{
-							query_myBean.DisplayName = (string)Convert.ChangeType( query_readers[query_columnOrdinalDisplayName], typeof(string));
+							query_myBean.DisplayName = (string)Convert.ChangeType( query_reader[query_columnOrdinalDisplayName], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -945,11 +945,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalOfficeLocation = query_orderOfColumns["Office Location"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalOfficeLocation); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalOfficeLocation))
+					if(!query_reader.IsDBNull(query_columnOrdinalOfficeLocation))
 					{
 						try
 						{
-							query_myBean.OfficeLocation = (string)Convert.ChangeType( query_readers[query_columnOrdinalOfficeLocation], typeof(string));
+							query_myBean.OfficeLocation = (string)Convert.ChangeType( query_reader[query_columnOrdinalOfficeLocation], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -968,11 +968,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalOfficeTelephone = query_orderOfColumns["Office Telephone"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalOfficeTelephone); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalOfficeTelephone))
+					if(!query_reader.IsDBNull(query_columnOrdinalOfficeTelephone))
 					{
 						try
 						{
-							query_myBean.OfficeTelephone = (string)Convert.ChangeType( query_readers[query_columnOrdinalOfficeTelephone], typeof(string));
+							query_myBean.OfficeTelephone = (string)Convert.ChangeType( query_reader[query_columnOrdinalOfficeTelephone], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -991,11 +991,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalEmail = query_orderOfColumns["Email"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalEmail); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalEmail))
+					if(!query_reader.IsDBNull(query_columnOrdinalEmail))
 					{
 						try
 						{
-							query_myBean.Email = (string)Convert.ChangeType( query_readers[query_columnOrdinalEmail], typeof(string));
+							query_myBean.Email = (string)Convert.ChangeType( query_reader[query_columnOrdinalEmail], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1014,11 +1014,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalJobTitle = query_orderOfColumns["Job Title"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalJobTitle); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalJobTitle))
+					if(!query_reader.IsDBNull(query_columnOrdinalJobTitle))
 					{
 						try
 						{
-							query_myBean.JobTitle = (string)Convert.ChangeType( query_readers[query_columnOrdinalJobTitle], typeof(string));
+							query_myBean.JobTitle = (string)Convert.ChangeType( query_reader[query_columnOrdinalJobTitle], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1037,11 +1037,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalDepartment = query_orderOfColumns["Department"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalDepartment); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalDepartment))
+					if(!query_reader.IsDBNull(query_columnOrdinalDepartment))
 					{
 						try
 						{
-							query_myBean.Department = (string)Convert.ChangeType( query_readers[query_columnOrdinalDepartment], typeof(string));
+							query_myBean.Department = (string)Convert.ChangeType( query_reader[query_columnOrdinalDepartment], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1060,11 +1060,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalCompany = query_orderOfColumns["Company"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalCompany); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalCompany))
+					if(!query_reader.IsDBNull(query_columnOrdinalCompany))
 					{
 						try
 						{
-							query_myBean.Company = (string)Convert.ChangeType( query_readers[query_columnOrdinalCompany], typeof(string));
+							query_myBean.Company = (string)Convert.ChangeType( query_reader[query_columnOrdinalCompany], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1083,11 +1083,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalHomeTelephone = query_orderOfColumns["Home Telephone"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalHomeTelephone); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalHomeTelephone))
+					if(!query_reader.IsDBNull(query_columnOrdinalHomeTelephone))
 					{
 						try
 						{
-							query_myBean.HomeTelephone = (string)Convert.ChangeType( query_readers[query_columnOrdinalHomeTelephone], typeof(string));
+							query_myBean.HomeTelephone = (string)Convert.ChangeType( query_reader[query_columnOrdinalHomeTelephone], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1106,11 +1106,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalMobile = query_orderOfColumns["Mobile"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalMobile); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalMobile))
+					if(!query_reader.IsDBNull(query_columnOrdinalMobile))
 					{
 						try
 						{
-							query_myBean.Mobile = (string)Convert.ChangeType( query_readers[query_columnOrdinalMobile], typeof(string));
+							query_myBean.Mobile = (string)Convert.ChangeType( query_reader[query_columnOrdinalMobile], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1129,11 +1129,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalPager = query_orderOfColumns["Pager"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalPager); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalPager))
+					if(!query_reader.IsDBNull(query_columnOrdinalPager))
 					{
 						try
 						{
-							query_myBean.Pager = (string)Convert.ChangeType( query_readers[query_columnOrdinalPager], typeof(string));
+							query_myBean.Pager = (string)Convert.ChangeType( query_reader[query_columnOrdinalPager], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1152,11 +1152,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalFacsimile = query_orderOfColumns["Facsimile"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalFacsimile); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalFacsimile))
+					if(!query_reader.IsDBNull(query_columnOrdinalFacsimile))
 					{
 						try
 						{
-							query_myBean.Facsimile = (string)Convert.ChangeType( query_readers[query_columnOrdinalFacsimile], typeof(string));
+							query_myBean.Facsimile = (string)Convert.ChangeType( query_reader[query_columnOrdinalFacsimile], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1175,11 +1175,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalStreetAddress = query_orderOfColumns["Street Address"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalStreetAddress); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalStreetAddress))
+					if(!query_reader.IsDBNull(query_columnOrdinalStreetAddress))
 					{
 						try
 						{
-							query_myBean.StreetAddress = (string)Convert.ChangeType( query_readers[query_columnOrdinalStreetAddress], typeof(string));
+							query_myBean.StreetAddress = (string)Convert.ChangeType( query_reader[query_columnOrdinalStreetAddress], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1198,11 +1198,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalPOBox = query_orderOfColumns["PO Box"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalPOBox); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalPOBox))
+					if(!query_reader.IsDBNull(query_columnOrdinalPOBox))
 					{
 						try
 						{
-							query_myBean.POBox = (string)Convert.ChangeType( query_readers[query_columnOrdinalPOBox], typeof(string));
+							query_myBean.POBox = (string)Convert.ChangeType( query_reader[query_columnOrdinalPOBox], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1221,11 +1221,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalCity = query_orderOfColumns["City"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalCity); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalCity))
+					if(!query_reader.IsDBNull(query_columnOrdinalCity))
 					{
 						try
 						{
-							query_myBean.City = (string)Convert.ChangeType( query_readers[query_columnOrdinalCity], typeof(string));
+							query_myBean.City = (string)Convert.ChangeType( query_reader[query_columnOrdinalCity], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1244,11 +1244,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalState = query_orderOfColumns["State"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalState); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalState))
+					if(!query_reader.IsDBNull(query_columnOrdinalState))
 					{
 						try
 						{
-							query_myBean.State = (string)Convert.ChangeType( query_readers[query_columnOrdinalState], typeof(string));
+							query_myBean.State = (string)Convert.ChangeType( query_reader[query_columnOrdinalState], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1267,11 +1267,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalZip = query_orderOfColumns["Zip"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalZip); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalZip))
+					if(!query_reader.IsDBNull(query_columnOrdinalZip))
 					{
 						try
 						{
-							query_myBean.Zip = (string)Convert.ChangeType( query_readers[query_columnOrdinalZip], typeof(string));
+							query_myBean.Zip = (string)Convert.ChangeType( query_reader[query_columnOrdinalZip], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1290,11 +1290,11 @@ WHERE Name like '%' + @UserName + '%'";
 					int query_columnOrdinalCountry = query_orderOfColumns["Country"];
 					if(this.IsDebugEnabled) { this.LogDebug(data, "columnorder = " + query_columnOrdinalCountry); }
 
-					if(!query_readers.IsDBNull(query_columnOrdinalCountry))
+					if(!query_reader.IsDBNull(query_columnOrdinalCountry))
 					{
 						try
 						{
-							query_myBean.Country = (string)Convert.ChangeType( query_readers[query_columnOrdinalCountry], typeof(string));
+							query_myBean.Country = (string)Convert.ChangeType( query_reader[query_columnOrdinalCountry], typeof(string));
 						}
 						catch ( Exception e )
 						{
@@ -1311,11 +1311,11 @@ WHERE Name like '%' + @UserName + '%'";
 
 
 					query_beanArrayList.Add(query_myBean);
-				} // end while(query_readers.Read())
+				} // end while(query_reader.Read())
 				if(this.IsDebugEnabled) { this.LogDebug(data, "done reading in data row"); }
 
 				data[this.ResultVariableName] = query_beanArrayList.ToArray(typeof(GetUserResult));
-				query_readers.Close();
+				query_reader.Close();
 
 				if(query_trans != null)
 				{
